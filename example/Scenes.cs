@@ -18,7 +18,7 @@ public static class Scenes
         Host.AddScene("mainmenu", () => MainMenu(server));
         foreach (var intro in new[] { "first_intro", "second_intro", "third_intro", "forth_intro" }) Host.AddScene(intro, () => Next("main"));
         Host.AddScene("congratulations", () => Next("mainmenu"));
-        Host.AddScene("main", () => Main(server));
+        Host.AddScene("main", () => MainScene(server));
     }
 
     private static GameObject Make(string name, GameObject parent = null, Vector3 at = default)
@@ -68,6 +68,7 @@ public static class Scenes
         var notification = Label(canvas, "notification", string.Empty);
         notification.AddComponent<BetterOutline>();
         notification.AddComponent<SelfHideAfterEnable>();
+        notification.SetActive(false);
         var dialogs = new List<GameObject>
         {
             Label(canvas, "registerInit", "Register by SMS?"),
@@ -97,7 +98,7 @@ public static class Scenes
         return Host.MakePrefab(bullet);
     }
 
-    private static void Main(string server)
+    private static void MainScene(string server)
     {
         var canvas = Make("Canvas");
         var player = Make("ARCamera");
