@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -98,7 +99,15 @@ public class JobTests
         Assert.NotEqual(frozen.z, bullet.position.z);
         Assert.True(GameManager.playerHealth < 1000);
 
-        Run("wait 8");
+        var table = new StateProbabilty { state = AIState.Meele, probablity = 1 };
+        Host.Set(stateControl, "profile", new List<AIStateProfile> { new AIStateProfile { stage = StageType.Boss1, probList = new List<StateProbabilty> { table } } });
+        Run("wait 1.5");
+        var health = GameManager.playerHealth;
+        StateLeft.Names.Clear();
+        Run("wait 1");
+        Assert.Equal(AIState.Meele, stateControl.currentAistate);
+        Assert.Empty(All<BulletAI>());
+        Assert.InRange(health - GameManager.playerHealth, 10, 30);
         Assert.NotEmpty(StateLeft.Names);
         Assert.False(boss.GetBool("attack1") || boss.GetBool("attack2"));
     }
