@@ -60,7 +60,7 @@ public static class Scenes
         for (int i = 1; i <= 3; i++)
         {
             var product = Label(store, "special" + i, "Special bullet " + i);
-            if (mainMenu) ticks[i - 1] = Make("tick", product);
+            if (mainMenu) ticks[i - 1] = Make("tick" + i, product);
         }
         Label(store, "life1", "20 health");
         var phone = Label(canvas, "givePhoneNumber", "Your mobile number:");

@@ -26,7 +26,7 @@ public class JobTests
         PurchaseUtility.SetProductAsAcquired("special2");
         Game.Start(Address);
         Assert.DoesNotContain("registerInit", Screen());
-        Assert.Contains("special1: Special bullet 1\n    special2: Special bullet 2\n      tick\n    special3", Screen());
+        Assert.Contains("special1: Special bullet 1\n    special2: Special bullet 2\n      tick2\n    special3", Screen());
 
         GameManager.currentStage = StageType.Boss3;
         Run("Play");
@@ -200,7 +200,7 @@ public class JobTests
         Assert.Contains("notification: Purchase Success!", Run("TryBuyProduct special1", "BuyProduct"));
         Assert.Contains("already been acquired", Run("TryBuyProduct special1"));
         Game.Start(Address);
-        Assert.Contains("special1: Special bullet 1\n      tick", Screen());
+        Assert.Contains("special1: Special bullet 1\n      tick1", Screen());
 
         Menu(registered: true);
         Server.Paying = true;
