@@ -168,11 +168,16 @@ namespace UnityEngine
                     if (Vector3.Distance(a.transform.position, b.transform.position) > a.Radius + b.Radius) continue;
                     now.Add((a, b));
                     if (touching.Contains((a, b))) continue;
-                    foreach (var behaviour in a.gameObject.components.OfType<MonoBehaviour>().ToList()) Send(behaviour, "OnTriggerEnter", b);
-                    foreach (var behaviour in b.gameObject.components.OfType<MonoBehaviour>().ToList()) Send(behaviour, "OnTriggerEnter", a);
+                    Enter(a, b);
+                    Enter(b, a);
                 }
             }
             touching = now;
+        }
+
+        private static void Enter(Collider self, Collider other)
+        {
+            foreach (var behaviour in self.gameObject.components.OfType<MonoBehaviour>().ToList()) Send(behaviour, "OnTriggerEnter", other);
         }
 
         // Finds an engine message by name, public or private; a script without it is skipped.
