@@ -72,7 +72,7 @@ public class WorldAppearControl : MonoBehaviour
     }
 
     //*****************************************************************************
-    private void BossHandler(Transform target, StageType bildingStage, bool isKilled, bool isBossCorrect, bool willAppear)
+    private void BossHandler(Transform target, StageType bindingStage, bool isKilled, bool isBossCorrect, bool willAppear)
     {
         if (!willAppear)
         {
@@ -95,15 +95,15 @@ public class WorldAppearControl : MonoBehaviour
 
             GameObject cross = null;
             //handle mission complete image, showing it over killed boss
-            if (bildingStage == StageType.Boss1)
+            if (bindingStage == StageType.Boss1)
             {
                 cross = crossBoss1;
             }
-            else if (bildingStage == StageType.Boss2)
+            else if (bindingStage == StageType.Boss2)
             {
                 cross = crossBoss2;
             }
-            else if (bildingStage == StageType.Boss3)
+            else if (bindingStage == StageType.Boss3)
             {
                 cross = crossBoss3;
             }
