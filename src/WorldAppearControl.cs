@@ -84,7 +84,7 @@ public class WorldAppearControl : MonoBehaviour
         else
         {
             target.gameObject.SetActive(true);
-            //now handling all the child supermarkets
+            //now handling all the child objects
             for (int i = 0; i < target.childCount; i++)
             {
                 if (target.GetChild(i).gameObject.activeInHierarchy != isBossCorrect)
