@@ -135,8 +135,6 @@ public class GameManager : MonoBehaviour
             stageInt++;
 
             currentStage = (StageType)stageInt;
-            
-            var sceneToPlay = string.Empty;
 
             if(currentStage == StageType.Boss2)
             {
