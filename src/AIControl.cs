@@ -98,8 +98,7 @@ public class AIControl : MonoBehaviour
 
                 selectedInfo.bossAnim.SetBool(GetMeeleParam(), true);
 
-                // The same random value is picked for the melee hit and the melee damage is dealt
-                // immediately, not when the animation lands.
+                // The melee damage is dealt immediately, not when the animation lands.
                 var damage = Random.Range(selectedInfo.meeleDamageMax, selectedInfo.meeleDamageMin);
                 GameManager.instance.DamagePlayer(damage);
             }
