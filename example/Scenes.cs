@@ -136,6 +136,7 @@ public static class Scenes
             var animator = boss.AddComponent<Animator>();
             for (int h = 1; h <= hits[i]; h++) Host.Bind(animator, "gethit" + h, new BetterTrigger { propName = "gethit" + h });
             for (int a = 1; a <= attacks[i]; a++) Host.Bind(animator, "attack" + a, new BetterTrigger { propName = "attack" + a });
+            if (i >= 2) Host.Bind(animator, "shout", new BetterTrigger { propName = "shout" });
             Host.Set(world, "crossBoss" + (i + 1), Make("cross", marker, at));
             Host.Set(ui, "boss" + (i + 1) + "UI", Label(canvas, "boss" + (i + 1) + "UI", "Boss " + (i + 1)));
 

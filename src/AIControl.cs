@@ -75,16 +75,12 @@ public class AIControl : MonoBehaviour
         {
             shootTimer += Time.deltaTime;
 
-            // The shout check follows the shot, so a stage 3 or 4 boss only shouts if its state is
-            // Shout, which this branch never enters while Idle.
             if (shootTimer > selectedInfo.shootInterval)
             {
                 shootTimer = 0;
                 Shoot(selectedInfo);
 
                 SetDefault();
-
-                TryShout();
             }
         }
         else if (stateControl.currentAistate == AIState.Meele)
@@ -111,6 +107,8 @@ public class AIControl : MonoBehaviour
             meeleTimer = 0;
 
             SetDefault();
+
+            TryShout();
         }
     }
 
