@@ -192,9 +192,10 @@ public class GameManager : MonoBehaviour
     {
         isGameOver = false;
 
-        // Restoring health before reloading matters because static health would otherwise keep its
-        // value, which is 0 after a loss.
+        // Restoring both healths before reloading matters because static health would otherwise
+        // keep its value: 0 for the player after a loss, and whatever damage the boss had taken.
         playerHealth = playerHealthInit;
+        bossHealth = 100;
 
         SceneManager.LoadScene(SceneManager.GetActiveScene().name);
     }
