@@ -45,7 +45,7 @@ public class AIControl : MonoBehaviour
     private AIStateInfo selectedInfo;
 
     // Use this for initialization
-    void Start ()
+    void OnEnable ()
     {
         detectionControl.OnDetectingCorrectBoss += AIStateTick;
     }

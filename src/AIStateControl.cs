@@ -40,7 +40,7 @@ public class AIStateControl : MonoBehaviour
     public AIState currentAistate;
 
     // Use this for initialization
-    void Start()
+    void OnEnable()
     {
         detectionControl.OnDetectingCorrectBoss += OnDetectingBoss;
 	}

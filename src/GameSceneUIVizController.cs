@@ -40,14 +40,6 @@ public class GameSceneUIVizController : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        detectionControl.OnStartDetectionWrongBoss += WrongBoss_Start;
-        detectionControl.OnDetectingWrongBoss += WrongBoss_Stay;
-        detectionControl.OnEndDetectionWrongBoss += WrongBoss_End;
-        
-        detectionControl.OnStartDetectionCorrectBoss += CorrectBoss_Start;
-        detectionControl.OnDetectingCorrectBoss += CorrectBoss_Stay;
-        detectionControl.OnEndDetectionCorrectBoss += CorrectBoss_End;
-
         //disable all ui
         boss1UI.SetActive(false);
         boss2UI.SetActive(false);
@@ -61,6 +53,17 @@ public class GameSceneUIVizController : MonoBehaviour
 
         bossLifebar.gameObject.SetActive(false);
         playerLifebar.gameObject.SetActive(false);
+    }
+
+    private void OnEnable()
+    {
+        detectionControl.OnStartDetectionWrongBoss += WrongBoss_Start;
+        detectionControl.OnDetectingWrongBoss += WrongBoss_Stay;
+        detectionControl.OnEndDetectionWrongBoss += WrongBoss_End;
+        
+        detectionControl.OnStartDetectionCorrectBoss += CorrectBoss_Start;
+        detectionControl.OnDetectingCorrectBoss += CorrectBoss_Stay;
+        detectionControl.OnEndDetectionCorrectBoss += CorrectBoss_End;
     }
 
     private void OnDisable()

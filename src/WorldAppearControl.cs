@@ -17,7 +17,7 @@ public class WorldAppearControl : MonoBehaviour
     [SerializeField]
     private GameObject crossBoss4 = null;
 
-    private void Start()
+    private void OnEnable()
     {
         detectionControl.OnStartDetectionCorrectBoss += OnDetectionStart_CorrectBoss;
         detectionControl.OnDetectingCorrectBoss += OnDetectionStay_CorrectBoss;
