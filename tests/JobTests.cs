@@ -56,7 +56,7 @@ public class JobTests
         detection.OnStartDetectionCorrectBoss += (t, s) => events += "start ";
         detection.OnDetectingCorrectBoss += (t, s) => events += events.EndsWith("stay ") ? "" : "stay ";
         detection.OnEndDetectionCorrectBoss += (t, s) => events += "end";
-        Assert.Contains("in view: marker1 boss1", Run("track 1", "wait 0.1", "lose 1"));
+        Assert.Contains("in view: marker1 boss1", Run("hide WorldAppearControl", "show WorldAppearControl", "track 1", "wait 0.1", "lose 1"));
         Assert.Equal("start stay end", events);
         Assert.DoesNotContain("in view", Screen());
         Assert.Contains("in view: marker2\n", Run("track 2") + "\n");
@@ -90,7 +90,7 @@ public class JobTests
         var boss = Game.Find("boss1").GetComponent<Animator>();
         StateLeft.Watch(boss, "attack1", "attack2");
         var stateControl = One<AIStateControl>();
-        Run("track 1", "wait 0.7");
+        Run("hide AI", "show AI", "track 1", "wait 0.7");
         var bullet = One<BulletAI>().transform;
         Run("focus off", "wait 0.5");
         Assert.Equal(1000, GameManager.playerHealth);
@@ -110,6 +110,13 @@ public class JobTests
         Assert.InRange(health - GameManager.playerHealth, 10, 30);
         Assert.NotEmpty(StateLeft.Names);
         Assert.False(boss.GetBool("attack1") || boss.GetBool("attack2"));
+
+        GameManager.currentStage = StageType.Boss3;
+        table.state = AIState.Shout;
+        Host.Set(stateControl, "profile", new List<AIStateProfile> { new AIStateProfile { stage = StageType.Boss3, probList = new List<StateProbabilty> { table } } });
+        StateLeft.Watch(Game.Find("boss3").GetComponent<Animator>(), "shout");
+        Run("lose 1", "track 3", "wait 1");
+        Assert.Contains("shout", StateLeft.Names);
     }
 
     [Fact]
@@ -147,7 +154,7 @@ public class JobTests
     public void LosingShowsGameOverAndStopsTheFightRetryReplaysQuitLeavesAndLostFocusPauses()
     {
         Fight();
-        Assert.Contains("playerBar 0.00\n", Run("track 1", "wait 6"));
+        Assert.Contains("playerBar 0.00\n", Run("track 1", "Shoot", "wait 6"));
         Assert.Contains("gameOver: Game over!", Screen());
         Assert.True(GameManager.instance.isGameOver);
         var over = Screen();
@@ -156,7 +163,7 @@ public class JobTests
 
         Run("Retry");
         Assert.Equal("main", SceneManager.GetActiveScene().name);
-        Assert.Equal(100, GameManager.playerHealth);
+        Assert.Equal(new[] { 100f, 100f }, new[] { GameManager.playerHealth, GameManager.bossHealth });
         Assert.DoesNotContain("gameOver", Run("track 1", "focus off"));
         Assert.True(GameManager.instance.isGamePaused);
         Run("Quit");
